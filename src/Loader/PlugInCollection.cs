@@ -158,6 +158,11 @@ namespace BelneVel.Loader
 			this.InnerList.Sort();
 		}
 
+		public void CopyTo(PlugInData[] array, int index)
+		{
+			this.InnerList.CopyTo(array, index);
+		}
+
 		public void AddRange(PlugInData[] datas)
 		{
 			AddRange(datas, false);

@@ -126,6 +126,9 @@ namespace BelneVel.Loader
 
         private void OnPlugInAdded(PlugInData piData)
         {
+            // The extension map is built again on its next use, so the new module's editor
+            // extensions are found.
+            _extensionMap = null;
             if (piData.LoadingType == PlugInLoadingType.Autoload)
             {
                 // A module added after Init is loaded and initialized at once, since the Init pass
@@ -527,8 +530,8 @@ namespace BelneVel.Loader
         private Hashtable _extensionMap;
 
         /// <summary>
-        /// The map is built once on first use and never rebuilt, so editors of modules added later
-        /// are not found. Keys are upper case in the invariant culture; with duplicate extensions
+        /// The map is built on first use and again after a module was added. Keys are upper case
+        /// in the invariant culture; with duplicate extensions
         /// the last module listed wins.
         /// </summary>
         private Hashtable ExtensionMap
