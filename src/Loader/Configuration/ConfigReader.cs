@@ -48,7 +48,8 @@ namespace BelneVel.Loader.Configuration
 				return new PlugInCollection();
 			}
 			PlugInCollection col = PlugInCollection.Deserialize(fileName);
-			string ownPath = typeof(ConfigReader).Assembly.Location;
+			// The code base, not the location, which may be a shadow copy.
+			string ownPath = new Uri(typeof(ConfigReader).Assembly.CodeBase).LocalPath;
 			foreach (PlugInData pid in col)
 			{
 				pid.isSystem = string.Compare(pid.AssemblyFullPath, ownPath, StringComparison.OrdinalIgnoreCase) == 0;
@@ -71,6 +72,14 @@ namespace BelneVel.Loader.Configuration
 				}
 			}
 			return (string[])paths.ToArray(typeof(string));
+		}
+
+		/// <summary>
+		/// Writes the plug-in list back to the plug-in list file.
+		/// </summary>
+		internal void Save()
+		{
+			plugIns.Serialize(fileName);
 		}
 
 		private void OnFileChanged(object sender, FileSystemEventArgs e)
