@@ -232,7 +232,7 @@ namespace BelneVel.Tests
 		}
 
 		[Fact]
-		public void DisposeStopsWatchingAndClearsTheLoader()
+		public void DisposeReleasesTheListReaderAndClearsTheLoader()
 		{
 			using (Host host = new Host(Host.Entry("Viewer", Host.Display)))
 			{
