@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using BelneVel.KRCModel;
 using BelneVel.KRCModel.Commands;
 using BelneVel.KRCModel.Messages;
 using BelneVel.Loader;
@@ -13,6 +14,17 @@ using Xunit;
 
 namespace BelneVel.Tests
 {
+	/// <summary>
+	/// A plug-in whose Connect fails.
+	/// </summary>
+	public class FailingPlugIn : SampleService, IPlugIn
+	{
+		public new void Connect(IKRCModel model)
+		{
+			throw new InvalidOperationException("Connect failed");
+		}
+	}
+
 	public class LoaderTests
 	{
 		[Fact]
@@ -69,8 +81,12 @@ namespace BelneVel.Tests
 		{
 			using (Host host = new Host(
 				Host.Entry("NoType", "BelneVel.Stubs.Nothing"),
-				Host.Entry("NoPlugIn", "BelneVel.KRCModel.KRCModelStandIn")))
+				Host.Entry("NoPlugIn", "BelneVel.KRCModel.KRCModelStandIn"),
+				Host.Entry("Failing", "BelneVel.Tests.FailingPlugIn", "", "BelneVel.Tests.dll")))
 			{
+				Assert.Throws<InvalidOperationException>(() => host.PlugIns.Load("Failing"));
+				Assert.Throws<InvalidOperationException>(() => host.PlugIns.Load("Failing"));
+				Assert.Null(host.PlugIns["Failing"].PlugIn);
 				Assert.Equal(4, Assert.Throws<InvalidPlugInException>(() => host.PlugIns.Load("NoType")).MessageData.Number);
 				Assert.Equal(5, Assert.Throws<InvalidPlugInException>(() => host.PlugIns.Load("NoPlugIn")).MessageData.Number);
 			}

@@ -43,7 +43,10 @@ namespace BelneVel.Tests
 				Assert.Equal(new[] { CheckState.Indeterminate, CheckState.Indeterminate, CheckState.Checked, CheckState.Unchecked },
 					Enumerable.Range(0, 4).Select(list.GetItemCheckState).ToArray());
 
+				list.SelectedIndex = 0;
+				((ComboBox)property.Controls["comboBoxLoadType"]).SelectedItem = "LoadAndDisplay";
 				list.SelectedIndex = 2;
+				Assert.Equal(CheckState.Checked, list.GetItemCheckState(0));
 				list.SetItemChecked(2, false);
 				list.SelectedIndex = 3;
 				Assert.Equal("Unticked", property.Controls["textBoxName"].Text);

@@ -397,9 +397,17 @@ namespace BelneVel.Loader
             pid.PlugIn.Name = pid.Name;
             pid.PlugIn.Help +=new HelpEventHandler(OnHelpRequest);
             Trace.WriteLine(string.Format("Connecting PlugIn \"{0}\"", pid.Name));
-            // Connect runs last; if it throws, plugInReference is already set and the next Load
-            // returns this module without connecting it again.
-            pid.PlugIn.Connect(krcModel);
+            // Connect runs last; if it throws, the instance is dropped, so the next Load creates
+            // and connects a new one.
+            try
+            {
+                pid.PlugIn.Connect(krcModel);
+            }
+            catch
+            {
+                pid.plugInReference = null;
+                throw;
+            }
             Trace.WriteLine(string.Format("PlugIn \"{0}\" connected", pid.Name));
             return pid;
         }

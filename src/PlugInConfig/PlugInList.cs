@@ -10,6 +10,7 @@ namespace BelneVel.PlugInConfig
 	public class PlugInList : UserControl
 	{
 		internal CheckedListBox listBox;
+		private bool refreshing;
 
 		private System.ComponentModel.Container components;
 
@@ -71,8 +72,8 @@ namespace BelneVel.PlugInConfig
 		/// </summary>
 		private void OnItemCheck(object sender, ItemCheckEventArgs e)
 		{
-			// only the user can check the listbox
-			if(e.CurrentValue == CheckState.Indeterminate)
+			// only RefreshItemCheckStates can change a locked box
+			if(e.CurrentValue == CheckState.Indeterminate && !refreshing)
 			{
 				e.NewValue = CheckState.Indeterminate;
 				return;
@@ -118,6 +119,7 @@ namespace BelneVel.PlugInConfig
 
 		internal void RefreshItemCheckStates()
 		{
+			refreshing = true;
 			for(int i = 0; i < listBox.Items.Count; i++)
 			{
 				PlugInData pid = listBox.Items[i] as PlugInData;
@@ -149,6 +151,7 @@ namespace BelneVel.PlugInConfig
 					}
 				}
 			}
+			refreshing = false;
 		}
 
 		private void listBox_SelectedIndexChanged(object sender, EventArgs e)
@@ -161,6 +164,7 @@ namespace BelneVel.PlugInConfig
 		#region Overrides
 		protected override void OnLoad(EventArgs e)
 		{
+			base.OnLoad(e);
 			RefreshItemCheckStates();
 		}
 
