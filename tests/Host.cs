@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
+using System.Windows.Forms;
 using BelneVel.KRCModel;
 using BelneVel.Loader;
 using Xunit;
@@ -28,6 +30,8 @@ namespace BelneVel.Tests
 		{
 			Directory.CreateDirectory(Path.Combine(Folder, "Roboter", "Log"));
 			WriteList(entries);
+			// As in the host program, the loader is created on a window's thread, so what it posts runs there.
+			SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
 			Model = new KRCModelStandIn(Folder);
 			Loader = new PlugInLoader(Model);
 			Loader.OnShowPlugIn = (sender, e) => Shown.Add(e);

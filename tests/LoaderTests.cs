@@ -234,8 +234,12 @@ namespace BelneVel.Tests
 			using (Host host = new Host(viewer))
 			{
 				Assert.Null(host.PlugIns.GetEditorPlugIn("late"));
-				host.WriteList(viewer, Host.Entry("Late", Host.Service, "role=\"Service\" loadingType=\"Autoload\"", "BelneVel.Stubs.dll",
-					"<editorData><extensions><extension>late</extension></extensions></editorData>"));
+				// Under the reader's lock, as Save writes, so the watcher's read of the change waits for the write.
+				lock (host.Loader.configReader)
+				{
+					host.WriteList(viewer, Host.Entry("Late", Host.Service, "role=\"Service\" loadingType=\"Autoload\"", "BelneVel.Stubs.dll",
+						"<editorData><extensions><extension>late</extension></extensions></editorData>"));
+				}
 				Stopwatch watch = Stopwatch.StartNew();
 				while (host.Model.Services[typeof(SampleService)] == null && watch.Elapsed.TotalSeconds < 20)
 				{

@@ -75,11 +75,15 @@ namespace BelneVel.Loader.Configuration
 		}
 
 		/// <summary>
-		/// Writes the plug-in list back to the plug-in list file.
+		/// Writes the plug-in list back to the plug-in list file. The watcher reads it under the same
+		/// lock, as a read that the write's own change starts would make the write fail.
 		/// </summary>
 		internal void Save()
 		{
-			plugIns.Serialize(fileName);
+			lock (this)
+			{
+				plugIns.Serialize(fileName);
+			}
 		}
 
 		private void OnFileChanged(object sender, FileSystemEventArgs e)
@@ -87,7 +91,10 @@ namespace BelneVel.Loader.Configuration
 			PlugInCollection read;
 			try
 			{
-				read = Read();
+				lock (this)
+				{
+					read = Read();
+				}
 			}
 			catch (Exception)
 			{
