@@ -13,7 +13,7 @@ namespace BelneVel.PlugInConfig
 	/// </summary>
 	public class PlugInProperty : UserControl
 	{
-		private GroupBox groupBox3;
+		private GroupBox groupBoxCmdBarMode;
 		private CheckBox checkBoxNoMenue;
 		private CheckBox checkBoxNoSoftKey;
 		private CheckBox checkBoxNoLeft;
@@ -27,10 +27,10 @@ namespace BelneVel.PlugInConfig
 		private TextBox textBoxType;
 		private TextBox textBoxPath;
 		private ComboBox comboBoxPlacement;
-		private Label label1;
-		private Label label2;
+		private Label labelPlacement;
+		private Label labelMode;
 		private ComboBox comboBoxLoadType;
-		private Label label3;
+		private Label labelLoadType;
 		private CheckBox checkBoxCanUnload;
 		private Label labelRole;
 		private TextBox textBoxRole;
@@ -144,23 +144,23 @@ namespace BelneVel.PlugInConfig
 			this.checkBoxNoLeft = new System.Windows.Forms.CheckBox();
 			this.labelRole = new System.Windows.Forms.Label();
 			this.comboBoxLoadType = new System.Windows.Forms.ComboBox();
-			this.label1 = new System.Windows.Forms.Label();
-			this.label2 = new System.Windows.Forms.Label();
-			this.label3 = new System.Windows.Forms.Label();
+			this.labelPlacement = new System.Windows.Forms.Label();
+			this.labelMode = new System.Windows.Forms.Label();
+			this.labelLoadType = new System.Windows.Forms.Label();
 			this.checkBoxNoRight = new System.Windows.Forms.CheckBox();
 			this.checkBoxNoSoftKey = new System.Windows.Forms.CheckBox();
 			this.textBoxPath = new System.Windows.Forms.TextBox();
 			this.labelName = new System.Windows.Forms.Label();
 			this.checkBoxNoStatus = new System.Windows.Forms.CheckBox();
 			this.labelPath = new System.Windows.Forms.Label();
-			this.groupBox3 = new System.Windows.Forms.GroupBox();
+			this.groupBoxCmdBarMode = new System.Windows.Forms.GroupBox();
 			this.checkBoxNoMenue = new System.Windows.Forms.CheckBox();
 			this.textBoxName = new System.Windows.Forms.TextBox();
 			this.checkBoxPrimary = new System.Windows.Forms.CheckBox();
 			this.checkBoxCanUnload = new System.Windows.Forms.CheckBox();
 			this.textBoxRole = new System.Windows.Forms.TextBox();
 			this.comboBoxPlacement = new System.Windows.Forms.ComboBox();
-			this.groupBox3.SuspendLayout();
+			this.groupBoxCmdBarMode.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// textBoxType
@@ -222,29 +222,29 @@ namespace BelneVel.PlugInConfig
 			this.comboBoxLoadType.Size = new System.Drawing.Size(144, 21);
 			this.comboBoxLoadType.TabIndex = 10;
 			// 
-			// label1
+			// labelPlacement
 			// 
-			this.label1.Location = new System.Drawing.Point(8, 128);
-			this.label1.Name = "label1";
-			this.label1.Size = new System.Drawing.Size(64, 23);
-			this.label1.TabIndex = 11;
-			this.label1.Text = "Placement";
+			this.labelPlacement.Location = new System.Drawing.Point(8, 128);
+			this.labelPlacement.Name = "labelPlacement";
+			this.labelPlacement.Size = new System.Drawing.Size(64, 23);
+			this.labelPlacement.TabIndex = 11;
+			this.labelPlacement.Text = "Placement";
 			// 
-			// label2
+			// labelMode
 			// 
-			this.label2.Location = new System.Drawing.Point(8, 152);
-			this.label2.Name = "label2";
-			this.label2.Size = new System.Drawing.Size(64, 23);
-			this.label2.TabIndex = 11;
-			this.label2.Text = "Displ. Mode";
+			this.labelMode.Location = new System.Drawing.Point(8, 152);
+			this.labelMode.Name = "labelMode";
+			this.labelMode.Size = new System.Drawing.Size(64, 23);
+			this.labelMode.TabIndex = 11;
+			this.labelMode.Text = "Displ. Mode";
 			// 
-			// label3
+			// labelLoadType
 			// 
-			this.label3.Location = new System.Drawing.Point(8, 176);
-			this.label3.Name = "label3";
-			this.label3.Size = new System.Drawing.Size(64, 23);
-			this.label3.TabIndex = 11;
-			this.label3.Text = "Load Type";
+			this.labelLoadType.Location = new System.Drawing.Point(8, 176);
+			this.labelLoadType.Name = "labelLoadType";
+			this.labelLoadType.Size = new System.Drawing.Size(64, 23);
+			this.labelLoadType.TabIndex = 11;
+			this.labelLoadType.Text = "Load Type";
 			// 
 			// checkBoxNoRight
 			// 
@@ -299,21 +299,21 @@ namespace BelneVel.PlugInConfig
 			this.labelPath.TabIndex = 2;
 			this.labelPath.Text = "Path";
 			// 
-			// groupBox3
+			// groupBoxCmdBarMode
 			// 
-			this.groupBox3.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-			this.groupBox3.Controls.AddRange(new System.Windows.Forms.Control[] {
+			this.groupBoxCmdBarMode.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+			this.groupBoxCmdBarMode.Controls.AddRange(new System.Windows.Forms.Control[] {
 																					this.checkBoxNoStatus,
 																					this.checkBoxNoRight,
 																					this.checkBoxNoLeft,
 																					this.checkBoxNoSoftKey,
 																					this.checkBoxNoMenue});
-			this.groupBox3.Location = new System.Drawing.Point(230, 120);
-			this.groupBox3.Name = "groupBox3";
-			this.groupBox3.Size = new System.Drawing.Size(120, 104);
-			this.groupBox3.TabIndex = 12;
-			this.groupBox3.TabStop = false;
-			this.groupBox3.Text = "Cmd Bar Mode";
+			this.groupBoxCmdBarMode.Location = new System.Drawing.Point(230, 120);
+			this.groupBoxCmdBarMode.Name = "groupBoxCmdBarMode";
+			this.groupBoxCmdBarMode.Size = new System.Drawing.Size(120, 104);
+			this.groupBoxCmdBarMode.TabIndex = 12;
+			this.groupBoxCmdBarMode.TabStop = false;
+			this.groupBoxCmdBarMode.Text = "Cmd Bar Mode";
 			// 
 			// checkBoxNoMenue
 			// 
@@ -386,12 +386,12 @@ namespace BelneVel.PlugInConfig
 																		  this.labelRole,
 																		  this.textBoxRole,
 																		  this.checkBoxCanUnload,
-																		  this.label3,
+																		  this.labelLoadType,
 																		  this.comboBoxLoadType,
-																		  this.label2,
-																		  this.label1,
+																		  this.labelMode,
+																		  this.labelPlacement,
 																		  this.comboBoxMode,
-																		  this.groupBox3,
+																		  this.groupBoxCmdBarMode,
 																		  this.textBoxPath,
 																		  this.textBoxType,
 																		  this.textBoxName,
@@ -401,7 +401,7 @@ namespace BelneVel.PlugInConfig
 																		  this.comboBoxPlacement});
 			this.Name = "PlugInProperty";
 			this.Size = new System.Drawing.Size(360, 240);
-			this.groupBox3.ResumeLayout(false);
+			this.groupBoxCmdBarMode.ResumeLayout(false);
 			this.ResumeLayout(false);
 
 		}
@@ -434,16 +434,16 @@ namespace BelneVel.PlugInConfig
 		  // English defaults.
 		  LanguageResources ml = new LanguageResources("PlugInConfiguration");
 		  
-		  label1.Text					= ml.GetString("Placement");
-		  label2.Text					= ml.GetString("DisplMode");
-		  label3.Text					= ml.GetString("LoadType");
+		  labelPlacement.Text		= ml.GetString("Placement");
+		  labelMode.Text			= ml.GetString("DisplMode");
+		  labelLoadType.Text		= ml.GetString("LoadType");
 		  labelName.Text			= ml.GetString("Name");
 		  labelPath.Text			= ml.GetString("Path");
 		  labelRole.Text			= ml.GetString("Role");
 		  labelType.Text			= ml.GetString("Type");
 		  checkBoxPrimary.Text= ml.GetString("Primary");
 		  checkBoxCanUnload.Text= ml.GetString("CanUnload");
-		  groupBox3.Text			= ml.GetString("CmdBarMode");
+		  groupBoxCmdBarMode.Text	= ml.GetString("CmdBarMode");
 		  checkBoxNoLeft.Text = ml.GetString("NoLeft");
 		  checkBoxNoMenue.Text= ml.GetString("NoMenue");
 		  checkBoxNoRight.Text= ml.GetString("NoRight");
