@@ -365,8 +365,7 @@ namespace BelneVel.Loader
             }
 
             // The interfaces are matched by simple name only, not by the full type name.
-            Type iface = type.GetInterface("IPlugIn");
-            if (iface == null)
+            if (type.GetInterface("IPlugIn") == null)
             {
                 throw new InvalidPlugInException(pid, Messages.IPlugInInterfaceNotImplemented, "IPlugIn interface not implemented");                
 
@@ -422,8 +421,7 @@ namespace BelneVel.Loader
             {
                 if (configReader.PlugIns == null)
                 {
-                    InvalidOperationException exc = new InvalidOperationException("Loader not initialized");
-                    throw exc;
+                    throw new InvalidOperationException("Loader not initialized");
                 }
                 PlugInData pid = configReader.PlugIns[name];
                 if (pid == null)
@@ -443,8 +441,7 @@ namespace BelneVel.Loader
         {
             if (configReader.PlugIns == null)
             {
-                InvalidOperationException exc = new InvalidOperationException("Loader not initialized");
-                throw exc;
+                throw new InvalidOperationException("Loader not initialized");
             }
             PlugInCollection pic = configReader.PlugIns.GetRoleCollection(role);
             PlugInData[] result = new PlugInData[pic.Count];
@@ -464,8 +461,7 @@ namespace BelneVel.Loader
         {
             if (configReader.PlugIns == null)
             {
-                InvalidOperationException exc = new InvalidOperationException("Loader not initialized");
-                throw exc;
+                throw new InvalidOperationException("Loader not initialized");
             }
             foreach (PlugInData pid in configReader.PlugIns.GetRoleCollection(role))
             {
@@ -505,8 +501,7 @@ namespace BelneVel.Loader
         {
             if (configReader == null || configReader.PlugIns == null)
             {
-                InvalidOperationException exc = new InvalidOperationException("Loader not initialized");
-                throw exc;
+                throw new InvalidOperationException("Loader not initialized");
             }
             PlugInData pid = configReader.PlugIns[plugin];
             if (pid == null)
@@ -624,8 +619,7 @@ namespace BelneVel.Loader
             {
                 if (configReader.PlugIns == null)
                 {
-                    InvalidOperationException exc = new InvalidOperationException("Loader not initialized");
-                    throw exc;
+                    throw new InvalidOperationException("Loader not initialized");
                 }
                 // The sender must be a loaded module; a module not in the configuration gives null
                 // data here.
